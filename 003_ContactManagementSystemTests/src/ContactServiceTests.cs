@@ -251,9 +251,9 @@ namespace ContactManagementSystem.Tests
                 Assert.That(result.FirstName, Is.EqualTo("John"));
                 Assert.That(result.LastName, Is.EqualTo("Doe"));
                 Assert.That(result.Email, Is.EqualTo("john@test.com"));
-                // The contact above never sets CreatedDate, so a non-default value shows the
+                // The contact above never sets DateCreated, so a non-default value shows the
                 // service stamps it during creation.
-                Assert.That(result.CreatedDate, Is.Not.EqualTo(default(DateTime)));
+                Assert.That(result.DateCreated, Is.Not.EqualTo(default(DateTime)));
             }
         }
 
@@ -587,7 +587,7 @@ namespace ContactManagementSystem.Tests
                     FirstName = "Jonathan",
                     LastName = "Doe",
                     Email = "jonathan@test.com",
-                    PhoneNumber = "999999"
+                    PhoneNumber = "9999999999"
                 };
                 var result = await service.UpdateContactAsync(updateContact);
 
@@ -599,9 +599,9 @@ namespace ContactManagementSystem.Tests
                 var updated = await context.Contacts.FindAsync(contactId);
                 Assert.That(updated.FirstName, Is.EqualTo("Jonathan"));
                 Assert.That(updated.Email, Is.EqualTo("jonathan@test.com"));
-                // The update input never sets ModifiedDate, so a non-null value shows the service
+                // The update input never sets DateModified, so a non-null value shows the service
                 // stamps it on update.
-                Assert.That(updated.ModifiedDate, Is.Not.Null);
+                Assert.That(updated.DateModified, Is.Not.Null);
             }
         }
 
@@ -864,7 +864,7 @@ namespace ContactManagementSystem.Tests
                     FirstName = "John",
                     LastName = "Doe",
                     Email = "john@test.com",
-                    PhoneNumber = "123456",
+                    PhoneNumber = "1234567890",
                     IsFavorite = false
                 };
                 context.Contacts.Add(contact);
@@ -905,7 +905,7 @@ namespace ContactManagementSystem.Tests
                     FirstName = "John",
                     LastName = "Doe",
                     Email = "john@test.com",
-                    PhoneNumber = "123456",
+                    PhoneNumber = "1234567890",
                     IsFavorite = true
                 };
                 context.Contacts.Add(contact);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using ContactManagementSystem.Models;
+using ContactManagementSystem.Data;
 using ContactManagementSystem.Data.Repositories;
 
 namespace ContactManagementSystem.Services
@@ -23,6 +24,14 @@ namespace ContactManagementSystem.Services
         {
             // Fails at construction so that no method later has to handle a missing repository.
             _repository = repository ?? throw new ArgumentNullException(nameof(repository));
+        }
+
+        /// <summary>
+        /// Initializes a new instance over a ContactRepository on the given database context
+        /// </summary>
+        /// <param name="context">Database context to use</param>
+        public ContactService(ApplicationDbContext context) : this(new ContactRepository(context))
+        {
         }
 
         /// <summary>
@@ -64,20 +73,20 @@ namespace ContactManagementSystem.Services
 
             // Validate required fields
             if (string.IsNullOrWhiteSpace(contact.FirstName))
-                throw new ArgumentException("First name is required", nameof(contact.FirstName));
+                throw new ArgumentException("First name is required.", nameof(contact.FirstName));
             
             if (string.IsNullOrWhiteSpace(contact.LastName))
-                throw new ArgumentException("Last name is required", nameof(contact.LastName));
+                throw new ArgumentException("Last name is required.", nameof(contact.LastName));
             
             if (string.IsNullOrWhiteSpace(contact.Email))
-                throw new ArgumentException("Email is required", nameof(contact.Email));
+                throw new ArgumentException("Email is required.", nameof(contact.Email));
             
             if (string.IsNullOrWhiteSpace(contact.PhoneNumber))
-                throw new ArgumentException("Phone number is required", nameof(contact.PhoneNumber));
+                throw new ArgumentException("Phone number is required.", nameof(contact.PhoneNumber));
 
             // Check if email already exists
             if (await _repository.EmailExistsAsync(contact.Email))
-                throw new InvalidOperationException($"A contact with email '{contact.Email}' already exists");
+                throw new InvalidOperationException($"Email address already exists: '{contact.Email}'");
 
             return await _repository.AddAsync(contact);
         }
@@ -103,7 +112,7 @@ namespace ContactManagementSystem.Services
             // Check if contact exists
             var existing = await _repository.GetByIdAsync(contact.Id);
             if (existing == null)
-                throw new InvalidOperationException($"Contact with ID {contact.Id} not found");
+                throw new InvalidOperationException($"Contact with ID {contact.Id} was not found");
 
             return await _repository.UpdateAsync(contact);
         }
