@@ -12,6 +12,8 @@ namespace ContactManagementSystem
     {
         static async Task Main(string[] args)
         {
+            // Creates the database and its two tables when they are missing
+            using (var context = new ApplicationDbContext()) await context.Database.EnsureCreatedAsync();
             //Header
             await MyHeader();
             // Only the header and the filtered report run; the other report and test methods here
