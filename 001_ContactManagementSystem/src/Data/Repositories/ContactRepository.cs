@@ -272,6 +272,26 @@ namespace ContactManagementSystem.Data.Repositories{
             return await context.Contacts.AnyAsync(c => c.Email == email);
         }
 
+        /// <summary>
+        /// Creates the database and its table when missing, then tests the connection
+        /// </summary>
+        /// <returns>True if connection successful, false otherwise</returns>
+        public bool TestConnection()
+        {
+            using var context = new ApplicationDbContext();
+            try
+            {
+                context.EnsureDatabaseCreated();
+            }
+            catch
+            {
+                // EnsureDatabaseCreated has already printed why, so the caller only needs a no.
+                return false;
+            }
+
+            return context.TestConnection();
+        }
+
         #endregion
 
         #region IDisposable Implementation
