@@ -445,6 +445,18 @@ namespace ContactManagementSystem.Tests
             Assert.That(ex.Message, Does.Contain("not found"));
         }
 
+        [Test]
+        public void UpdateContactAsync_BlankLastName_ThrowsArgumentException()
+        {
+            var contact = new Contact { Id = 1, FirstName = "John", LastName = " ", Email = "john@test.com", PhoneNumber = "555-555-0001" };
+            _mockRepository.Setup(r => r.GetByIdAsync(1))
+                .ReturnsAsync(_testContacts[0]);
+
+            Assert.ThrowsAsync<ArgumentException>(async () =>
+                await _service.UpdateContactAsync(contact));
+            _mockRepository.Verify(r => r.UpdateAsync(It.IsAny<Contact>()), Times.Never);
+        }
+
         #endregion
 
         #region DeleteContactAsync Tests

@@ -133,5 +133,19 @@ namespace ContactManagementSystem.Tests
             Assert.AreEqual(10, page.Count);
             Assert.AreEqual("Paged10", page[0].LastName);
         }
+
+        [Test]
+        public async Task Update_FromFreshObject_KeepsStoredCreationDate()
+        {
+            using var repository = new ContactRepository(InMemory(nameof(Update_FromFreshObject_KeepsStoredCreationDate)));
+            var stored = await repository.AddAsync(NewContact("Created"));
+            var created = stored.DateCreated;
+            Contact Edited() => new Contact { Id = stored.Id, FirstName = "Edited", LastName = "Created", Email = "Created@test.com", PhoneNumber = "555-555-0001" };
+
+            Assert.IsTrue(await repository.UpdateAsync(Edited()));
+            Assert.IsTrue(repository.Update(Edited()));
+            Assert.AreEqual("Edited", stored.FirstName);
+            Assert.AreEqual(created, stored.DateCreated);
+        }
     }
 }

@@ -104,8 +104,6 @@ namespace ContactManagementSystem.Services
             if (contact == null)
                 throw new ArgumentNullException(nameof(contact));
 
-            // Only the id is checked here; unlike CreateContactAsync, empty names, e-mail or phone
-            // are not rejected on update.
             if (contact.Id <= 0)
                 throw new ArgumentException("Contact ID must be greater than 0", nameof(contact.Id));
 
@@ -113,6 +111,10 @@ namespace ContactManagementSystem.Services
             var existing = await _repository.GetByIdAsync(contact.Id);
             if (existing == null)
                 throw new InvalidOperationException($"Contact with ID {contact.Id} was not found");
+
+            // The same required fields as CreateContactAsync
+            if (!ValidateContact(contact))
+                throw new ArgumentException("First name, last name, email and phone number are required.", nameof(contact));
 
             return await _repository.UpdateAsync(contact);
         }

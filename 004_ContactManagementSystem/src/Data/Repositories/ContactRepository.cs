@@ -103,12 +103,13 @@ namespace ContactManagementSystem.Data.Repositories
                 return false;
 
             // Check for duplicate email (excluding current contact)
-            if (_context.Contacts.Any(c => c.Email == contact.Email && c.Id != contact.Id))
+            if (_context.Contacts.Any(c => c.Email.ToLower() == contact.Email.ToLower() && c.Id != contact.Id))
                 throw new InvalidOperationException($"A contact with email '{contact.Email}' already exists.");
 
             // The new DateModified is set on the incoming object so that SetValues copies it onto
-            // the tracked entity. DateCreated is copied from the caller too.
+            // the tracked entity. DateCreated is kept from the stored row.
             contact.DateModified = DateTime.Now;
+            contact.DateCreated = existingContact.DateCreated;
             
             // Update the existing entity
             _context.Entry(existingContact).CurrentValues.SetValues(contact);
@@ -197,10 +198,11 @@ namespace ContactManagementSystem.Data.Repositories
                 return false;
 
             // Check for duplicate email (excluding current contact)
-            if (await _context.Contacts.AnyAsync(c => c.Email == contact.Email && c.Id != contact.Id))
+            if (await _context.Contacts.AnyAsync(c => c.Email.ToLower() == contact.Email.ToLower() && c.Id != contact.Id))
                 throw new InvalidOperationException($"A contact with email '{contact.Email}' already exists.");
 
             contact.DateModified = DateTime.Now;
+            contact.DateCreated = existingContact.DateCreated;
             
             // Update the existing entity
             _context.Entry(existingContact).CurrentValues.SetValues(contact);
