@@ -110,9 +110,9 @@ namespace ContactManagementSystem.Data.Repositories{
             // Ensure contact is validated before updating
             contact.Validate();
 
-            // Update marks every column as modified, so the full row is written even if only one
-            // field changed.
-            context.Contacts.Update(contact);
+            // The Modified state marks every column as modified, so the full row is written even if
+            // only one field changed, and an unset Id is not inserted as a new row.
+            context.Entry(contact).State = EntityState.Modified;
             var changes = await context.SaveChangesAsync();
             // A missing Id makes SaveChanges throw a concurrency error instead of returning 0.
             return changes > 0;
